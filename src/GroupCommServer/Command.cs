@@ -125,7 +125,6 @@ namespace GroupCommServer
 							CommandText=word;
 							word="";
 							state=STATE_PARA;
-							i++;
 						}
 						else
 							word+=c;

@@ -170,9 +170,9 @@ namespace GroupCommServer
 			sysLog.Clear();
 			
 			BaseDir=System.Reflection.Assembly.GetExecutingAssembly().Location;
-			// Cuts the assembly path back to its folder, so "C:\svc\app.exe" gives "C:\svc". If
-			// there is no backslash, LastIndexOf returns -1 and Substring throws.
-			BaseDir=BaseDir.Substring(0,BaseDir.LastIndexOf("\\"));
+			// Cuts the assembly path back to its folder, so "C:\svc\app.exe" gives "C:\svc" on
+			// Windows, where the separator is the backslash.
+			BaseDir=BaseDir.Substring(0,BaseDir.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 			FileStoreDir=BaseDir+"\\filestore\\";
 
 			// The database file must sit next to the assembly as commdata.mdb; Open throws if it
@@ -187,7 +187,7 @@ namespace GroupCommServer
 		/// </summary>
 		public static System.Data.OleDb.OleDbConnection newCon(){
 			BaseDir=System.Reflection.Assembly.GetExecutingAssembly().Location;
-			BaseDir=BaseDir.Substring(0,BaseDir.LastIndexOf("\\"));
+			BaseDir=BaseDir.Substring(0,BaseDir.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 			FileStoreDir=BaseDir+"\\filestore\\";
 
 			System.Data.OleDb.OleDbConnection theCon=new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source="+BaseDir+"\\commdata.mdb");
@@ -429,7 +429,7 @@ namespace GroupCommServer
 
 
 				case ConstStringType.MSG_ROOT_TIP:
-					return "Notes: N: next; P: previous; S: search; A: add; D: exit the Message Board.";
+					return "Notes: N: next; P: previous; S: search; A: add; B: exit the Message Board.";
 					
 
 				case ConstStringType.DOC_ROOT_TIP_ADMIN:
@@ -437,7 +437,7 @@ namespace GroupCommServer
 
 
 				case ConstStringType.DOC_ROOT_TIP:
-					return "Notes: N: next; P: previous; P: search; DOWN: download files; A: add files; B: exit the Folder.";
+					return "Notes: N: next; P: previous; S: search; DOWN: download files; A: add files; B: exit the Folder.";
 
 
 				case ConstStringType.MSG_ADD_INPUT_INFO:
@@ -491,7 +491,7 @@ namespace GroupCommServer
 					return "The file doesn't exist, please back to the search.";
 
 				case ConstStringType.DOC_VIEW_INPUTE:
-					return "Please input the number of the file you'll delete.";
+					return "Please input the number of the file you'll download.";
 
 				case ConstStringType.DOC_VIEW_SUCCESS:
 					return "The search has been finished.";
