@@ -19,6 +19,19 @@ namespace GroupCommServer
 		private static Command.CommandState[] helpStates={Command.CommandState.HELP_LIST,Command.CommandState.HELP_CHAT,
 			Command.CommandState.HELP_NOTIFY,Command.CommandState.HELP_MSG_MENU,Command.CommandState.HELP_DOC_MENU};
 
+		// The keys of the board's and the folder's views that ask a question, the question and the
+		// state that waits for its answer.
+		private static string[] msgKeys={"a","d","s"};
+		private static Utils.ConstStringType[] msgQuestions={Utils.ConstStringType.MSG_ADD_INPUT_INFO,
+			Utils.ConstStringType.MSG_DEL_INPUT_INFO,Utils.ConstStringType.DOC_ADD_INPUT_KEYWORD};
+		private static Command.CommandState[] msgStates={Command.CommandState.MSG_NEW,Command.CommandState.MSG_DEL,
+			Command.CommandState.MSG_SEARCH_INPUT};
+		private static string[] docKeys={"down","a","d","s"};
+		private static Utils.ConstStringType[] docQuestions={Utils.ConstStringType.DOC_VIEW_INPUTE,Utils.ConstStringType.DOC_ADD_FILE,
+			Utils.ConstStringType.DOC_DEL_INPUTE,Utils.ConstStringType.DOC_ADD_INPUT_KEYWORD};
+		private static Command.CommandState[] docStates={Command.CommandState.DOC_DOWN,Command.CommandState.DOC_NEW_1_FILE_UPLOAD,
+			Command.CommandState.DOC_DEL,Command.CommandState.DOC_SEARCH_INPUT};
+
 		private const int DOC_PAGE_SIZE=5;
 
 		public static GroupServer getInstance()
@@ -36,14 +49,25 @@ namespace GroupCommServer
 			Directory.CreateDirectory(Utils.FileStoreDir);
 		}
 
+		/// <summary>
+		/// A sign-in starts at the root, also where an earlier connection of the same mail is not yet
+		/// seen closed.
+		/// </summary>
 		public void ContactOnline(Contact contact)
 		{
+			if(TableStore.Lookup[contact.Mail]!=null)
+				ContactOffline((Contact)TableStore.Lookup[contact.Mail]);
 			TableStore.Lookup[contact.Mail]=contact;
 			send(contact,Utils.ConstStringType.ROOT_RETURN_POSITION,Utils.ConstStringType.MAIN_MENU);
 		}
 
+		/// <summary>
+		/// Only the newest connection of a mail holds its command and its place in the chat room.
+		/// </summary>
 		public void ContactOffline(Contact contact)
 		{
+			if(TableStore.Lookup[contact.Mail]!=contact)
+				return;
 			TableStore.Entries.Remove(contact.Mail);
 			TableStore.Index.Remove(contact.Mail);
 		}
@@ -224,22 +248,7 @@ namespace GroupCommServer
 			{
 				case Command.CommandState.MSG_VIEW:
 				case Command.CommandState.MSG_SEARCH_VIEW:
-					if(key.Equals("a"))
-					{
-						ask(cmd,Command.CommandState.MSG_NEW,Utils.ConstStringType.MSG_ADD_INPUT_INFO);
-						return;
-					}
-					if(key.Equals("d") && isAdmin(cmd.Sender))
-					{
-						ask(cmd,Command.CommandState.MSG_DEL,Utils.ConstStringType.MSG_DEL_INPUT_INFO);
-						return;
-					}
-					if(key.Equals("s"))
-					{
-						ask(cmd,Command.CommandState.MSG_SEARCH_INPUT,Utils.ConstStringType.DOC_ADD_INPUT_KEYWORD);
-						return;
-					}
-					if(!move(cmd,key))
+					if(askFor(cmd,key,msgKeys,msgQuestions,msgStates) || !move(cmd,key))
 						return;
 					break;
 				case Command.CommandState.MSG_NEW:
@@ -279,27 +288,7 @@ namespace GroupCommServer
 			{
 				case Command.CommandState.DOC_VIEW:
 				case Command.CommandState.DOC_SEARCH_VIEW:
-					if(key.Equals("down"))
-					{
-						ask(cmd,Command.CommandState.DOC_DOWN,Utils.ConstStringType.DOC_VIEW_INPUTE);
-						return;
-					}
-					if(key.Equals("a"))
-					{
-						ask(cmd,Command.CommandState.DOC_NEW_1_FILE_UPLOAD,Utils.ConstStringType.DOC_ADD_FILE);
-						return;
-					}
-					if(key.Equals("d") && isAdmin(cmd.Sender))
-					{
-						ask(cmd,Command.CommandState.DOC_DEL,Utils.ConstStringType.DOC_DEL_INPUTE);
-						return;
-					}
-					if(key.Equals("s"))
-					{
-						ask(cmd,Command.CommandState.DOC_SEARCH_INPUT,Utils.ConstStringType.DOC_ADD_INPUT_KEYWORD);
-						return;
-					}
-					if(!move(cmd,key))
+					if(askFor(cmd,key,docKeys,docQuestions,docStates) || !move(cmd,key))
 						return;
 					break;
 				case Command.CommandState.DOC_DOWN:
@@ -466,6 +455,18 @@ namespace GroupCommServer
 				cmd.RetString="";
 				cmd.RetInt1=0;
 			}
+			return true;
+		}
+
+		/// <summary>
+		/// Asks the question of a view's key and gives true; d, the delete, is for admins only.
+		/// </summary>
+		private bool askFor(Command cmd,string key,string[] keys,Utils.ConstStringType[] questions,Command.CommandState[] states)
+		{
+			int at=Array.IndexOf(keys,key);
+			if(at<0 || (key.Equals("d") && !isAdmin(cmd.Sender)))
+				return false;
+			ask(cmd,states[at],questions[at]);
 			return true;
 		}
 
