@@ -94,7 +94,7 @@ namespace GroupCommServer
 		}
 		/// <summary>
 		/// Example: "m -v hello world" gives CommandText "m", Parameter1 "v" and Data1 "hello
-		/// world". Leading spaces are skipped.
+		/// world". Leading spaces and dashes are skipped, so "-h" gives CommandText "h".
 		/// </summary>
 		private void parseWord(string cmdStr)
 		{
@@ -120,13 +120,13 @@ namespace GroupCommServer
 								state=STATE_PARAORDATA;
 							}
 						}
-						else if(c=='-')
+						else if(c=='-' && !word.Equals(""))
 						{
 							CommandText=word;
 							word="";
 							state=STATE_PARA;
 						}
-						else
+						else if(c!='-')
 							word+=c;
 						i++;
 						break;

@@ -23,6 +23,7 @@ namespace GroupCommServer.Tests
 		public void ParsesOrdersOptionsAndText()
 		{
 			Assert.Equal(Command.CommandType.TYPE_HELP,new Command(null,"?").Type);
+			Assert.Equal(Command.CommandType.TYPE_HELP,new Command(null,"-h").Type);
 			Assert.Equal(Command.CommandType.TYPE_MSG,new Command(null,"MESSAGE").Type);
 			Assert.Equal(Command.CommandType.TYPE_TEXT_DATE,new Command(null,"xyz").Type);
 
