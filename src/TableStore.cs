@@ -5,7 +5,7 @@ using System.Collections;
 /// </summary>
 internal class TableStore
 {
-	internal static Hashtable Entries;
-	internal static Hashtable Lookup;
-	internal static Hashtable Index;
+	internal static Hashtable Commands;
+	internal static Hashtable Contacts;
+	internal static Hashtable ChatContacts;
 }

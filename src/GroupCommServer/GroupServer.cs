@@ -7,7 +7,7 @@ namespace GroupCommServer
 	using DotMSN;
 
 	/// <summary>
-	/// Answers the members' lines. A command that waits for more input stays in TableStore.Entries
+	/// Answers the members' lines. A command that waits for more input stays in TableStore.Commands
 	/// under the member's mail until its State is back to COMMAND_READY.
 	/// </summary>
 	public class GroupServer
@@ -43,9 +43,9 @@ namespace GroupCommServer
 
 		private GroupServer()
 		{
-			TableStore.Entries=new Hashtable();
-			TableStore.Lookup=new Hashtable();
-			TableStore.Index=new Hashtable();
+			TableStore.Commands=new Hashtable();
+			TableStore.Contacts=new Hashtable();
+			TableStore.ChatContacts=new Hashtable();
 			Directory.CreateDirectory(Utils.FileStoreDir);
 		}
 
@@ -55,9 +55,9 @@ namespace GroupCommServer
 		/// </summary>
 		public void ContactOnline(Contact contact)
 		{
-			if(TableStore.Lookup[contact.Mail]!=null)
-				ContactOffline((Contact)TableStore.Lookup[contact.Mail]);
-			TableStore.Lookup[contact.Mail]=contact;
+			if(TableStore.Contacts[contact.Mail]!=null)
+				ContactOffline((Contact)TableStore.Contacts[contact.Mail]);
+			TableStore.Contacts[contact.Mail]=contact;
 			send(contact,Utils.ConstStringType.ROOT_RETURN_POSITION,Utils.ConstStringType.MAIN_MENU);
 		}
 
@@ -66,15 +66,15 @@ namespace GroupCommServer
 		/// </summary>
 		public void ContactOffline(Contact contact)
 		{
-			if(TableStore.Lookup[contact.Mail]!=contact)
+			if(TableStore.Contacts[contact.Mail]!=contact)
 				return;
-			TableStore.Entries.Remove(contact.Mail);
-			TableStore.Index.Remove(contact.Mail);
+			TableStore.Commands.Remove(contact.Mail);
+			TableStore.ChatContacts.Remove(contact.Mail);
 		}
 
 		public void MessageReceived(Contact contact,string text)
 		{
-			Command cmd=Command.getCommand(TableStore.Entries[contact.Mail],contact,text);
+			Command cmd=Command.getCommand(TableStore.Commands[contact.Mail],contact,text);
 			switch(cmd.Type)
 			{
 				case Command.CommandType.TYPE_HELP:
@@ -100,9 +100,9 @@ namespace GroupCommServer
 					break;
 			}
 			if(cmd.State==Command.CommandState.COMMAND_READY)
-				TableStore.Entries.Remove(contact.Mail);
+				TableStore.Commands.Remove(contact.Mail);
 			else
-				TableStore.Entries[contact.Mail]=cmd;
+				TableStore.Commands[contact.Mail]=cmd;
 		}
 
 		/// <summary>
@@ -111,7 +111,7 @@ namespace GroupCommServer
 		/// </summary>
 		public void FileReceived(Contact contact,string name,byte[] data)
 		{
-			Command cmd=(Command)TableStore.Entries[contact.Mail];
+			Command cmd=(Command)TableStore.Commands[contact.Mail];
 			if(cmd==null || cmd.State!=Command.CommandState.DOC_NEW_1_FILE_UPLOAD)
 			{
 				send(contact,Utils.ConstStringType.COMMAND_UNKNOW,Utils.ConstStringType.ROOT_TIP);
@@ -153,7 +153,7 @@ namespace GroupCommServer
 		private void list(Command cmd)
 		{
 			string text="";
-			foreach(Contact member in TableStore.Lookup.Values)
+			foreach(Contact member in TableStore.Contacts.Values)
 				text+=member.Name+" "+member.Mail+" "+(member.Online?"online":"offline")+"\r\n";
 			cmd.Sender.SendMessage(text);
 		}
@@ -208,8 +208,8 @@ namespace GroupCommServer
 						entry.State=Command.CommandState.CHAT;
 						entry.RetInt1=Utils.toInt(key,1);
 						entry.RetObject1=sender;
-						TableStore.Entries[member.Mail]=entry;
-						TableStore.Index[member.Mail]=member;
+						TableStore.Commands[member.Mail]=entry;
+						TableStore.ChatContacts[member.Mail]=member;
 						if(member!=sender)
 							send(member,Utils.ConstStringType.CONTACT_JOINED_WELCOME_MSG);
 					}
@@ -218,17 +218,17 @@ namespace GroupCommServer
 					Contact opener=(Contact)cmd.RetObject1;
 					if(!key.Equals("b") || (cmd.RetInt1==1 && !opener.Mail.Equals(sender.Mail)))
 					{
-						foreach(Contact member in TableStore.Index.Values)
+						foreach(Contact member in TableStore.ChatContacts.Values)
 							if(member!=sender)
 								member.SendMessage(sender.Name+": "+cmd.Parameter1);
 						break;
 					}
-					ArrayList leaving=cmd.RetInt1==1?new ArrayList(TableStore.Index.Values):new ArrayList();
+					ArrayList leaving=cmd.RetInt1==1?new ArrayList(TableStore.ChatContacts.Values):new ArrayList();
 					leaving.Add(sender);
 					foreach(Contact member in leaving)
 					{
-						TableStore.Index.Remove(member.Mail);
-						TableStore.Entries.Remove(member.Mail);
+						TableStore.ChatContacts.Remove(member.Mail);
+						TableStore.Commands.Remove(member.Mail);
 						if(member!=sender)
 							send(member,Utils.ConstStringType.ROOT_TIP);
 					}
@@ -493,7 +493,7 @@ namespace GroupCommServer
 		private ArrayList othersOnline(Contact contact)
 		{
 			ArrayList others=new ArrayList();
-			foreach(Contact member in TableStore.Lookup.Values)
+			foreach(Contact member in TableStore.Contacts.Values)
 				if(member.Online && !member.Mail.Equals(contact.Mail))
 					others.Add(member);
 			return others;
