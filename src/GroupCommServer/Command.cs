@@ -98,7 +98,7 @@ namespace GroupCommServer
 		/// </summary>
 		private void parseWord(string cmdStr)
 		{
-			int state=0;
+			int state=STATE_COMMAND;
 			char c=' ';
 			
 			int i=0;
