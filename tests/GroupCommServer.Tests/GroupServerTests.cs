@@ -7,7 +7,7 @@ using Xunit;
 namespace GroupCommServer.Tests
 {
 	[Collection("service")]
-	public class JobTests
+	public class GroupServerTests
 	{
 		[Fact]
 		public void HelpShowsItemsAndLeaves()
